@@ -92,7 +92,7 @@ namespace VellaVo.C3DTools
             Point3d location = new Point3d(x, y, 0);
             try
             {
-                using (Transaction Ttransaction = HostApplicationServices.WorkingDatabase.TransactionManager.StartTransaction())
+                using (Transaction transaction = HostApplicationServices.WorkingDatabase.TransactionManager.StartTransaction())
                 {
                     // A negative or fractional number either throws, caught below, or is rounded
                     // to the nearest whole number.
@@ -103,7 +103,7 @@ namespace VellaVo.C3DTools
                         ObjectId pointObjId = cogoPointCollection.GetPointByPointNumber(uPointNo);
 
                         // Open the point as an editable object
-                        Autodesk.Civil.DatabaseServices.CogoPoint cogoPoint = (Autodesk.Civil.DatabaseServices.CogoPoint)Ttransaction.GetObject(pointObjId, OpenMode.ForWrite);
+                        Autodesk.Civil.DatabaseServices.CogoPoint cogoPoint = (Autodesk.Civil.DatabaseServices.CogoPoint)transaction.GetObject(pointObjId, OpenMode.ForWrite);
 
                         // We want automatic label placement
                         cogoPoint.ResetLabelLocation();
@@ -123,7 +123,7 @@ namespace VellaVo.C3DTools
 
                     // Committed even when the point is missing, which only ends an unchanged
                     // transaction.
-                    Ttransaction.Commit();
+                    transaction.Commit();
                 }
 
             }
@@ -187,7 +187,7 @@ namespace VellaVo.C3DTools
 
             try
             {
-                using (Transaction Ttransaction = HostApplicationServices.WorkingDatabase.TransactionManager.StartTransaction())
+                using (Transaction transaction = HostApplicationServices.WorkingDatabase.TransactionManager.StartTransaction())
                 {
                     uint uPointNo = Convert.ToUInt32(Pointno);
                     Autodesk.Civil.DatabaseServices.CogoPointCollection cogoPointCollection = Autodesk.Civil.ApplicationServices.CivilApplication.ActiveDocument.CogoPoints;
@@ -195,7 +195,7 @@ namespace VellaVo.C3DTools
                     {
                         ObjectId pointObjId = cogoPointCollection.GetPointByPointNumber(uPointNo);
 
-                        Autodesk.Civil.DatabaseServices.CogoPoint cogoPoint = (Autodesk.Civil.DatabaseServices.CogoPoint)Ttransaction.GetObject(pointObjId, OpenMode.ForRead);
+                        Autodesk.Civil.DatabaseServices.CogoPoint cogoPoint = (Autodesk.Civil.DatabaseServices.CogoPoint)transaction.GetObject(pointObjId, OpenMode.ForRead);
 
                         Point3d location = cogoPoint.LabelLocation;
                         double x = location.X;
@@ -213,7 +213,7 @@ namespace VellaVo.C3DTools
                         ed.WriteMessage("\nError: Point number " + uPointNo + " not found. ");
                     }
 
-                    Ttransaction.Commit();
+                    transaction.Commit();
 
                 }
 
@@ -253,7 +253,7 @@ namespace VellaVo.C3DTools
 
             try
             {
-                using (Transaction Ttransaction = HostApplicationServices.WorkingDatabase.TransactionManager.StartTransaction())
+                using (Transaction transaction = HostApplicationServices.WorkingDatabase.TransactionManager.StartTransaction())
                 {
                     Autodesk.Civil.DatabaseServices.CogoPointCollection cogoPointCollection = Autodesk.Civil.ApplicationServices.CivilApplication.ActiveDocument.CogoPoints;
 
@@ -264,7 +264,7 @@ namespace VellaVo.C3DTools
                         resBufReturn.Add(new TypedValue((int)LispDataType.ListBegin));
                         foreach (ObjectId elem in cogoPointCollection)
                         {
-                            Autodesk.Civil.DatabaseServices.CogoPoint cogoPoint = (Autodesk.Civil.DatabaseServices.CogoPoint)Ttransaction.GetObject(elem, OpenMode.ForRead);
+                            Autodesk.Civil.DatabaseServices.CogoPoint cogoPoint = (Autodesk.Civil.DatabaseServices.CogoPoint)transaction.GetObject(elem, OpenMode.ForRead);
 
                             // Point numbers above int.MaxValue would turn negative in this cast.
                             int p_num = (int)cogoPoint.PointNumber;
@@ -276,7 +276,7 @@ namespace VellaVo.C3DTools
                         resBufReturn.Add(new TypedValue((int)LispDataType.ListEnd));
                     }
 
-                    Ttransaction.Commit();
+                    transaction.Commit();
 
                 }
 
@@ -321,13 +321,13 @@ namespace VellaVo.C3DTools
 
             try
             {
-                using (Transaction Ttransaction = HostApplicationServices.WorkingDatabase.TransactionManager.StartTransaction())
+                using (Transaction transaction = HostApplicationServices.WorkingDatabase.TransactionManager.StartTransaction())
                 {
                     Autodesk.Civil.DatabaseServices.CogoPointCollection cogoPointCollection = Autodesk.Civil.ApplicationServices.CivilApplication.ActiveDocument.CogoPoints;
 
                     take = cogoPointCollection.Count;
 
-                    Ttransaction.Commit();
+                    transaction.Commit();
 
                 }
 
