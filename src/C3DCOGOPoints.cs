@@ -249,7 +249,7 @@ namespace VellaVo.C3DTools
             Document doc = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument;
             Database db = doc.Database;
 
-            uint take = 0;
+            uint pointCount = 0;
 
             try
             {
@@ -270,7 +270,7 @@ namespace VellaVo.C3DTools
                             int p_num = (int)cogoPoint.PointNumber;
 
                             resBufReturn.Add(new TypedValue((int)LispDataType.Int32, p_num));
-                            take++;
+                            pointCount++;
 
                         }
                         resBufReturn.Add(new TypedValue((int)LispDataType.ListEnd));
@@ -281,7 +281,7 @@ namespace VellaVo.C3DTools
                 }
 
                 // An empty drawing returns nil instead of an empty list.
-                if (take == 0)
+                if (pointCount == 0)
                 {
                     return null;
                 }
@@ -317,7 +317,7 @@ namespace VellaVo.C3DTools
             Document doc = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument;
             Database db = doc.Database;
 
-            uint take = 0;
+            uint pointCount = 0;
 
             try
             {
@@ -325,7 +325,7 @@ namespace VellaVo.C3DTools
                 {
                     Autodesk.Civil.DatabaseServices.CogoPointCollection cogoPointCollection = Autodesk.Civil.ApplicationServices.CivilApplication.ActiveDocument.CogoPoints;
 
-                    take = cogoPointCollection.Count;
+                    pointCount = cogoPointCollection.Count;
 
                     transaction.Commit();
 
@@ -333,7 +333,7 @@ namespace VellaVo.C3DTools
 
 
                 // A count above int.MaxValue would come out negative.
-                return (int)take;
+                return (int)pointCount;
 
             }
             catch
