@@ -84,8 +84,7 @@ namespace VellaVo.C3DTools
                 ed.WriteMessage("\nWarning: Cannot load QuariTec.dll. It was written for Civil 3D 2018 to 2024. ");
                 // Throwing from Initialize makes the host report a failed load after the warning
                 // is printed.
-                System.Exception ProperError = new System.Exception();
-                throw ProperError;
+                throw new System.Exception();
             }
 
         }
