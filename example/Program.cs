@@ -153,10 +153,6 @@ namespace VellaVo.C3DTools.Example
                 {
                     text = ((double)value.Value).ToString("0.0#####", CultureInfo.InvariantCulture);
                 }
-                else if (value.TypeCode == (int)LispDataType.Text)
-                {
-                    text = "\"" + value.Value + "\"";
-                }
                 else
                 {
                     text = Convert.ToString(value.Value, CultureInfo.InvariantCulture);
